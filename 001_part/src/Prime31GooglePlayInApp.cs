@@ -1,0 +1,117 @@
+using System;
+using System.Collections;
+using UnityEngine;
+using Prime31;
+
+[System.Serializable]
+public class Prime31GooglePlayInApp : IPremiumAPIController
+{
+	private MetaExternalPremiumItem _lastSoldItem;
+	private MetaExternalPremiumItem _pendingItem;
+	
+	private Callback _onPurchaseComplete;
+	private Callback _onPurchaseFailed;
+	private Callback _onLogin;
+	private Callback _onLoginFailed;
+	private bool _loggedIn;
+	
+	public Prime31GooglePlayInApp(string publickey)
+	{
+		GoogleIABManager.billingSupportedEvent += onLogin;
+		GoogleIABManager.purchaseFailedEvent += error => onPurchaseFailed();
+		GoogleIABManager.purchaseSucceededEvent += purchase => onPurchaseSuccess();
+		
+		_loggedIn  = false;
+		
+		_pendingItem = null;
+		
+		GoogleIAB.init(publickey);
+	}
+	public virtual void Connect(MovieClip root, Callback success, Callback error)
+	{
+		_onLogin = success;
+		_onLoginFailed = error;
+	}
+	
+	public virtual void onLogin()
+	{
+		_loggedIn = true;
+	}
+	
+	public virtual void onPurchaseFailedInAppEvent(string productId, string developerPayload)
+	{
+		onPurchaseFailed();
+	}
+	
+	public virtual void onPurchaseSignatureVerificationFailedEvent(Hashtable payload)
+	{
+		onPurchaseFailed();
+	}
+
+	public virtual void onPurchaseFailed()
+	{
+		if(_pendingItem == null)return;
+		_pendingItem = null;
+		if(_onPurchaseFailed != null)_onPurchaseFailed.DoCallback();
+	}
+	
+	public virtual void onPurchaseSuccess()
+	{
+	Debug.Log("onPurchaseSuccess : "+_pendingItem.idGoogleIAP+"/"+_onPurchaseComplete);
+		_lastSoldItem = _pendingItem;
+		if(_onPurchaseComplete != null)_onPurchaseComplete.DoCallback();
+		GoogleIAB.consumeProduct(_pendingItem.idGoogleIAP);
+		_pendingItem = null;
+	}
+	
+	public virtual void onRequestSuccess()
+	{
+	}
+	
+	public virtual bool getconnected(){	return _loggedIn;}
+	public virtual bool getloggedIn(){	return _loggedIn;}
+
+	//item methods
+	public virtual string getnameOfSystem(){	return "prime31";}
+	public virtual void ShowBar(object o){}
+	public virtual void ShowLogin(object o){}
+	public virtual void ShowItem(MetaExternalPremiumItem m)
+	{
+		//Make sure that we aren't trying to buy something while we're already trying to buy something
+		if(_pendingItem != null)return;
+		
+		_pendingItem = m;
+		Debug.Log("Purchase Product : "+_pendingItem.idGoogleIAP);
+
+		GoogleIAB.purchaseProduct(_pendingItem.idGoogleIAP);
+	}
+	public virtual void ShowStore(object o){	}
+	public virtual void HideBar(){}
+	public virtual void FlashBar(){}
+	public virtual bool InUse(){	return false;}
+	
+	//Do we have a certain item?
+	public virtual bool HasItem(MetaExternalPremiumItem m){	return GetItemNumBought(m) > 0;}
+	
+	//Was the last thing we got from a microtransaction action this item?
+	public virtual bool IsLastItemPurchased(MetaExternalPremiumItem m){	return _lastSoldItem == m;}
+	
+	//When this API receives word the purchase was or wasn't successful, let's trigger a single trigger.
+	public virtual void setonPurchaseCallback(Callback c){_onPurchaseComplete = c;}
+	public virtual void setonPurchaseCallbackError(Callback c){_onPurchaseFailed = c;}
+	public virtual void setonLogInCallback(Callback c){}
+	public virtual int GetItemNumBought(MetaExternalPremiumItem m){	return 0;}
+	public virtual int GetItemCostGold(MetaExternalPremiumItem m){	return 0;}
+	public virtual int GetItemCostPoint(MetaExternalPremiumItem m){	return 0;}
+	public virtual void ConsumeItem(MetaExternalPremiumItem m, int numToConsume, Callback callback){}
+
+	public virtual string getgoldCurrencyName(){ return string.Empty; }
+	public virtual string getpointCurrencyName(){ return string.Empty; }
+	public virtual string getgoldAcronym(){ return string.Empty; }
+	public virtual string getpointAcronym(){ return string.Empty; }
+	public virtual string getaccountName(){ return string.Empty; }
+	public virtual int getmyGold(){ return 0; }
+	public virtual int getmyPoint(){ return 0; }
+	public virtual bool getcanShowMyMoney(){  return false;}
+	public virtual bool getmustShowPurchasePopup(){ return false; }
+}

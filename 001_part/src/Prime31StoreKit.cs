@@ -1,0 +1,24 @@
+using System;
+using Prime31;
+
+[System.Serializable]
+public partial class Prime31StoreKit : IPremiumAPIController
+{
+	private StoreKitManager _gameCenterManager;
+	private StoreKitEventListener _gameCenterEventListener;
+	private MetaExternalPremiumItem _lastSoldItem;
+	private MetaExternalPremiumItem _pendingItem;
+	
+	private Callback _onPurchaseComplete;
+	private Callback _onPurchaseFailed;
+	
+	private	Callback _onLogin;
+	private	Callback _onLoginFailed;
+			
+	private bool _receivedRequest;
+	private UnityScript.Lang.Array _priceArray;
+
+	public Prime31StoreKit()
+	{
+	}
+}
