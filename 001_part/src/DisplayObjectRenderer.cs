@@ -67,8 +67,8 @@ public class DisplayObjectRenderer : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// Depth-first walk with no recursion: tempNext links each pushed child to its parent entry,
-	/// and length counts pending entries.
+	/// Depth-first walk with no recursion: roo is the top of the pending stack, tempNext links each
+	/// pushed child to the entry below it, and length counts pending entries.
 	/// </summary>
 	public virtual   void  DrawRecur2 (   ) {
 		this.displayObject.transform.concatenedMatrix = DisplayObjectRenderer._startMatrix;
@@ -90,8 +90,8 @@ public class DisplayObjectRenderer : MonoBehaviour {
 				}
 				if( s.startTextFieldBatch ){
 					hasTextField = true;
-					// Marks the node that was current when the batch started, so the batch is
-					// flushed when the walk returns to it.
+					// Marks the next pending entry, reached once this node's subtree is walked, so
+					// the batch is flushed there.
 					if( roo != null) roo.endTextFieldBatch = true;
 				}
 				
@@ -144,8 +144,8 @@ public class DisplayObjectRenderer : MonoBehaviour {
 					// and drawn first, with the lowest depth.
 					while( len > 0 ) {
 						length++;
-						child.tempNext = s;
-						s = child;
+						child.tempNext = roo;
+						roo = child;
 						
 						Transform2D childTrans = child.transform;
 						// ------------------------------------------------NESTED FOR LOOP (N.F.L.)--------------------------------------

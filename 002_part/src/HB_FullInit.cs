@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class HB_FullInit : Initializer
+public class HB_FullInit : InitGame
 {
     public GUITexture texture;
 
@@ -74,7 +74,7 @@ public class HB_FullInit : Initializer
         {
             return false;
         }
-        pos1 = pos1.Substring(pos2, pos1.Length);
+        pos1 = pos1.Substring(pos2);
         pos1 = (string)FlashUtils.mySplit(pos1,".")[0];
         if (pos1.IndexOf(site) == (pos1.Length - site.Length)) 
         {
