@@ -799,10 +799,11 @@ namespace UnityEngine
 		}
 
 		// Calls the most derived parameterless method of that name; exceptions surface unwrapped.
+		// Once the player has quit, no script runs.
 		private static object Call(MonoBehaviour mb, string methodName)
 		{
 			MethodInfo method = Find(mb.GetType(), methodName);
-			if (method == null)
+			if (method == null || hasQuit)
 				return null;
 			try
 			{

@@ -152,7 +152,7 @@ public class DM_Game : Game
 	
 	public override void  CloseAllScreen()
 	{
-		for (int i = 0; i < ((global::FactoryObjectManager)(global::ScreenManager.getinstance())).numActive; i++)
+		for (int i = ((global::FactoryObjectManager)(global::ScreenManager.getinstance())).numActive - 1; i >= 0; i--)
 		{
 			global::DialogScreen d;
 			d = ((object)(((global::FactoryObjectManager)(global::ScreenManager.getinstance())).activeFactoryObjects[i])) as global::DialogScreen;
