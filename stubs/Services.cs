@@ -15,7 +15,6 @@ public static class FlurryAndroid
 	{
 		sessionApiKey = apiKey;
 		sessionActive = true;
-		events.Clear();
 	}
 
 	public static void logEvent(string eventName, bool timed)

@@ -29,6 +29,7 @@ public static class Harness
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
 					if (typeof(Delegate).IsAssignableFrom(f.FieldType))
 						f.SetValue(null, null);
+		FlurryAndroid.events.Clear();
 		log = new StringWriter();
 		Console.SetOut(log);
 	}
