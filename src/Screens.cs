@@ -52,13 +52,11 @@ public class FlashScreen : MovieClip
 public class ScreenManager : FactoryObjectManager
 {
 	private static ScreenManager _instance;
-	private MainGame _main;
 	private DisplayObjectContainer _container;
 
 	public ScreenManager(MainGame main, DisplayObjectContainer container, ScreenFactory factory, Game game) : base(game, factory)
 	{
 		_instance = this;
-		_main = main;
 		_container = container;
 	}
 

@@ -56,8 +56,7 @@ public class GameTests
 		var path = Application.persistentDataPath;
 		Harness.Reset();
 		Application.persistentDataPath = path;
-		new GameObject("Scene").AddComponent<InitGame>();
-		Player.Frame();
+		Harness.StartScene();
 		Assert.Equal(1234, DM_GameProgress.getgameProgess().metaProgress.cash);
 	}
 

@@ -38,6 +38,12 @@ public static class Harness
 	public static DM_Main Start(int width = 1024, int height = 768)
 	{
 		Reset(width, height);
+		return StartScene();
+	}
+
+	// The scene's InitGame and the first frame, on the engine as it is set.
+	public static DM_Main StartScene()
+	{
 		new GameObject("Scene").AddComponent<InitGame>();
 		Player.Frame();
 		return DM_Main.getinstance();

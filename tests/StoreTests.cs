@@ -16,9 +16,7 @@ public class StoreTests
 		Harness.Reset();
 		DM_VersionInfo.marketTarget = market;
 		Application.platform = platform;
-		new GameObject("Scene").AddComponent<InitGame>();
-		Player.Frame();
-		return DM_Main.getinstance();
+		return Harness.StartScene();
 	}
 
 	static int Cash { get { return DM_GameProgress.getgameProgess().metaProgress.cash; } }
