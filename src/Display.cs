@@ -159,6 +159,11 @@ public class Transform2D
 	{
 		get { return (float)System.Math.Sqrt(concatenedMatrix.m00 * concatenedMatrix.m00 + concatenedMatrix.m10 * concatenedMatrix.m10); }
 	}
+
+	public float scaleYFromMatrix
+	{
+		get { return (float)System.Math.Sqrt(concatenedMatrix.m01 * concatenedMatrix.m01 + concatenedMatrix.m11 * concatenedMatrix.m11); }
+	}
 }
 
 public class ColorTransform

@@ -358,9 +358,9 @@ namespace Prime31
 			Queue(Kind.Score, leaderboardId);
 		}
 
-		public static void showLeaderboardWithTimeScope(GameCenterLeaderboardTimeScope scope)
+		public static void showLeaderboardWithTimeScopeAndLeaderboard(GameCenterLeaderboardTimeScope scope, string leaderboardId)
 		{
-			UnityEngine.Debug.Log("Game Center: leaderboard (" + scope + ")");
+			UnityEngine.Debug.Log("Game Center: leaderboard " + leaderboardId + " (" + scope + ")");
 		}
 
 		internal static List<GameCenterScore> ScoresOf(string leaderboardId)

@@ -336,29 +336,37 @@ namespace UnityEngine
 	{
 		public static Vector3 mousePosition;
 		private static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
+		// The frame in which each key was last pressed.
+		private static readonly Dictionary<KeyCode, int> pressedFrame = new Dictionary<KeyCode, int>();
 
-		public static bool GetKey(KeyCode key)
+		// True only in the frame in which the key went down.
+		public static bool GetKeyDown(KeyCode key)
 		{
+			int frame;
 			lock (keysDown)
-				return keysDown.Contains(key);
+				return pressedFrame.TryGetValue(key, out frame) && frame == Player.frameCount;
 		}
 
-		// How the host or a test presses (down = true) and releases a key.
+		// How the host or a test presses (down = true) and releases a key; a press between
+		// frames counts for the next frame.
 		public static void SetKey(KeyCode key, bool down)
 		{
 			lock (keysDown)
 			{
-				if (down)
-					keysDown.Add(key);
-				else
+				if (!down)
 					keysDown.Remove(key);
+				else if (keysDown.Add(key))
+					pressedFrame[key] = Player.frameCount + 1;
 			}
 		}
 
 		internal static void ReleaseAll()
 		{
 			lock (keysDown)
+			{
 				keysDown.Clear();
+				pressedFrame.Clear();
+			}
 		}
 	}
 
@@ -647,7 +655,7 @@ namespace UnityEngine
 	}
 
 	// A real HTTP GET through HttpClient (the standard proxy setting applies).
-	public class WWW
+	public class WWW : IDisposable
 	{
 		private volatile bool _done;
 		private string _error;
@@ -681,6 +689,11 @@ namespace UnityEngine
 		public bool isDone { get { return _done; } }
 		public string error { get { return _done ? _error : null; } }
 		public string text { get { return _done ? _text : ""; } }
+
+		// The request's client is released when it completes; nothing else is held.
+		public void Dispose()
+		{
+		}
 	}
 
 	// The engine's frame loop (not a Unity API): the host program and tests drive it.

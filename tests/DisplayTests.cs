@@ -26,7 +26,7 @@ public class DisplayTests
 		bmp.transform.colorTransform.color = new Color(1, 0.5f, 1, 1);
 		ShapeObject shp = new ShapeObject(50, 20);
 		shp.y = 40;
-		TextField t1 = new TextField(100, 30); t1.size = 24; t1.text = "aaaa bbbb cccc";
+		TextField t1 = new TextField(100, 30); t1.size = 24; t1.text = "aaaa bbbb cccc"; t1.scaleY = 2;
 		TextField t2 = new TextField(100, 20); t2.size = 20; t2.text = "x\nx\nx\nx"; t2.align = "c"; t2.centerInY = true;
 		t2.hasMouseEvent = true; t2.mouseEnabled = false; t2.hitArea = clip.hitArea;
 		clip.addChild(bmp); clip.addChild(shp); clip.addChild(t1); clip.addChild(t2); clip.addChild(inner);
@@ -59,12 +59,13 @@ public class DisplayTests
 		Assert.Equal(SpriteText.Anchor_Pos.Upper_Center, s2.anchor);
 		Assert.Equal(SpriteText.Alignment_Type.Center, s2.alignment);
 		At(g1.transform.position, -140, 110);
+		Assert.Equal((1f, 2f), (g1.transform.localScale.x, g1.transform.localScale.y));
 		Assert.Equal(-3, g1.transform.position.z);
 		Assert.Equal(-4, g2.transform.position.z);
 
 		BoxCollider box = ColliderListener.GetColliderListener(clip).boxCollider;
 		Assert.Equal(200, box.size.x);
-		Assert.Equal(100, System.Math.Abs(box.size.y));
+		Assert.Equal(100, box.size.y);
 		At(box.center, -280, 220);
 		Assert.Equal(Vector3.zero, ColliderListener.GetColliderListener(t2).boxCollider.size);
 

@@ -24,11 +24,11 @@ public class GameTests
 		return s;
 	}
 
-	// Escape held for one frame: DM_Game.Update calls OnBackAndroid.
+	// Escape held for two frames: DM_Game.Update calls OnBackAndroid once.
 	static void Back()
 	{
 		Input.SetKey(KeyCode.Escape, true);
-		Player.Frame();
+		Player.Run(2);
 		Input.SetKey(KeyCode.Escape, false);
 	}
 
@@ -144,7 +144,7 @@ public class GameTests
 		G.ShowDialog(MetaDialogEnum.INTRO, null);
 		var d = (DialogScreen)Harness.Top();
 		Player.Run(F);
-		DM_Main.OnBackAndroid();
+		Back();
 		Assert.Equal(Text(ID_DIALOG_INTRO_2), d.line.text);
 		Assert.True(G.isDialogActive);
 	}
@@ -396,5 +396,11 @@ public class GameTests
 		G.RemoveRicochetFloor();
 		G.RemoveRicochetFloor();
 		Assert.Same(G.floorLine, hero.floor);
+		G.Add2ndFloor();
+		DM_Main.getinstance().LaunchGame(Level1);
+		Player.Frame();
+		G.Add2ndFloor();
+		Assert.Equal(new object[] { G.floorLine, G.floorLine2 }, G.actionLayer.lines.Cast<object>());
+		Assert.Equal(new object[] { G.floorLine, G.floorLine2 }, G.floorArray.Cast<object>());
 	}
 }

@@ -120,6 +120,10 @@ public class StoreTests
 		int cb = ChartBoostAndroid.interstitialRequests, hz = HeyzapLib.interstitialsShown;
 		DM_Main.ShowInterstitial();
 		Assert.Equal((cb + 1, hz), (ChartBoostAndroid.interstitialRequests, HeyzapLib.interstitialsShown));
+		int failed = 0;
+		DM_Main.chartBoostControllerAndroid.Showinterstitial(Count(() => failed++), null);
+		DM_Main.chartBoostControllerAndroid.Showinterstitial(Count(() => failed++), null);
+		Assert.Equal(2, failed);
 
 		Run(DM_VersionInfo.MARKET_GOOGLE_PLAY);
 		RenroLixNetworkSelect net = DM_Main.diffAdsNetwork;

@@ -126,7 +126,7 @@ public class DM_Game : Game
 			}
 		}
 		this._cursorManager.Update(this);
-		if ((global::UnityEngine.Input.GetKey(global::UnityEngine.KeyCode.Escape)))
+		if ((global::UnityEngine.Input.GetKeyDown(global::UnityEngine.KeyCode.Escape)))
 		{
 			global::DM_Main.OnBackAndroid();
 		}
@@ -243,7 +243,7 @@ public class DM_Game : Game
 		}
 		if (this.actionLayer != null && this._floorLine2 != null)
 		{
-			this.actionLayer.RemoveLine(this._floorLine2);
+			this.remove2ndFloor();
 		}
 		base.Destroy();
 		this._main.ClearAllCaches();

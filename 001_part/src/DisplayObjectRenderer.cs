@@ -250,7 +250,7 @@ public class DisplayObjectRenderer : MonoBehaviour {
 		DisplayObjectRenderer._tempVecNW.x = offX;
 		DisplayObjectRenderer._tempVecNW.y = offY;
 		DisplayObjectRenderer._tempVecSE.x = offX+textureWidth;
-		DisplayObjectRenderer._tempVecSE.y = offY+textureHeight; 
+		DisplayObjectRenderer._tempVecSE.y = offY-textureHeight; 
 		
 		// calc matrix
 		DisplayObjectRenderer._tempVecSE = matrix.MultiplyPoint3x4( DisplayObjectRenderer._tempVecSE );
@@ -268,7 +268,7 @@ public class DisplayObjectRenderer : MonoBehaviour {
 		
 		vee = listener.boxCollider.center;
 		vee.x = DisplayObjectRenderer._tempVecSE.x - width * 0.5f;
-		vee.y = DisplayObjectRenderer._tempVecNW.y + height * 0.5f;
+		vee.y = DisplayObjectRenderer._tempVecSE.y + height * 0.5f;
 		vee.z = zIndex;
 		listener.boxCollider.center = vee;
 	}
@@ -416,7 +416,7 @@ public class DisplayObjectRenderer : MonoBehaviour {
 			scaleTo.x = thisScaleX;
 			cacheGo.transform.localScale = scaleTo;
 			
-			float thisScaleY = txt.transform.scaleXFromMatrix;
+			float thisScaleY = txt.transform.scaleYFromMatrix;
 			scaleTo = cacheGo.transform.localScale;
 			scaleTo.y = thisScaleY;
 			cacheGo.transform.localScale = scaleTo;

@@ -21,7 +21,7 @@ public class Prime31ChartBoostAndroid
 	{
 Debug.Log("Show Interstitial");
 		ChartBoostAndroidManager.didFailToLoadInterstitialEvent += onFailInterstitial;
-		ChartBoostAndroidManager.didFinishInterstitialEvent += location => onFinishInterstitial();
+		ChartBoostAndroidManager.didFinishInterstitialEvent += onFinishInterstitial;
 	
 		_interstitialFail = interstitialFail;
 		_interstitialFinish = intertitialFinish;
@@ -34,14 +34,16 @@ Debug.Log("Show Interstitial");
 Debug.Log("Fail to load interstitial");
 
 		if(_interstitialFail != null)_interstitialFail.DoCallback();
+		ChartBoostAndroidManager.didFailToLoadInterstitialEvent -= onFailInterstitial;
+		ChartBoostAndroidManager.didFinishInterstitialEvent -= onFinishInterstitial;
 	}
 	
-	private void onFinishInterstitial()
+	private void onFinishInterstitial(string location)
 	{
 Debug.Log("Finish Interstitial");
 		if(_interstitialFinish != null)_interstitialFinish.DoCallback();
 		ChartBoostAndroidManager.didFailToLoadInterstitialEvent -= onFailInterstitial;
-		ChartBoostAndroidManager.didFinishInterstitialEvent -= location => onFinishInterstitial();
+		ChartBoostAndroidManager.didFinishInterstitialEvent -= onFinishInterstitial;
 	}
 	
 }

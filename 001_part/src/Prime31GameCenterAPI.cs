@@ -116,7 +116,7 @@ Debug.Log("Ah ben citron ERREUR!!!");
 	
 	public virtual void ShowHighscore(MetaExternalScoreboard m)
 	{
-		GameCenterBinding.showLeaderboardWithTimeScope(GameCenterLeaderboardTimeScope.Today);
+		GameCenterBinding.showLeaderboardWithTimeScopeAndLeaderboard(GameCenterLeaderboardTimeScope.Today, m.idBoardGameCenter);
 	}
 	
 	public virtual bool getcanShowHighscore()

@@ -42,12 +42,13 @@ public class RenroLixNetworkSelectBehavior : MonoBehaviour
 			this.hasError = false;
 		}
 		
+		www.Dispose(  );
 		this.hasLoaded = true;
 		// The callback runs only after msg, hasError and hasLoaded are set, so it can read them.
 		this._callback.DoCallback(  );
 	}
 	
 	public virtual   void  DisposeMe (   ) {
-		UnityEngine.Object.Destroy( this );
+		UnityEngine.Object.Destroy( this.gameObject );
 	}
 }
