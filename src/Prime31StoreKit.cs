@@ -1,61 +1,24 @@
-// The rest of the App Store adapter: the same store surface as its siblings, over StoreKit.
-using System.Collections.Generic;
-using UnityEngine;
+using System;
 using Prime31;
 
-public partial class Prime31StoreKit
+[System.Serializable]
+public partial class Prime31StoreKit : IPremiumAPIController
 {
-	// Asks the store for the five gold products; its answer is kept in _priceArray.
-	public virtual void Connect(MovieClip root, Callback success, Callback error)
+	private StoreKitManager _gameCenterManager;
+	private StoreKitEventListener _gameCenterEventListener;
+	private MetaExternalPremiumItem _lastSoldItem;
+	private MetaExternalPremiumItem _pendingItem;
+	
+	private Callback _onPurchaseComplete;
+	private Callback _onPurchaseFailed;
+	
+	private	Callback _onLogin;
+	private	Callback _onLoginFailed;
+			
+	private bool _receivedRequest;
+	private UnityScript.Lang.Array _priceArray;
+
+	public Prime31StoreKit()
 	{
-		_onLogin = success;
-		_onLoginFailed = error;
-		if (_gameCenterManager == null)
-		{
-			GameObject o = new GameObject("StoreKitManager");
-			_gameCenterManager = o.AddComponent<StoreKitManager>();
-			_gameCenterEventListener = o.AddComponent<StoreKitEventListener>();
-			StoreKitManager.productListReceivedEvent += onProductListReceived;
-			StoreKitManager.purchaseFailedEvent += e => onPurchaseFailed();
-			StoreKitManager.purchaseSuccessfulEvent += id => onPurchaseSuccess();
-		}
-		StoreKitBinding.requestProductData(new string[] {
-			MetaExternalItemEnum.META_GOLD1.idAppStore, MetaExternalItemEnum.META_GOLD2.idAppStore, MetaExternalItemEnum.META_GOLD3.idAppStore,
-			MetaExternalItemEnum.META_GOLD4.idAppStore, MetaExternalItemEnum.META_GOLD5.idAppStore });
 	}
-
-	public virtual void onProductListReceived(List<StoreKitProduct> products)
-	{
-		_receivedRequest = true;
-		_priceArray = new UnityScript.Lang.Array();
-		foreach (StoreKitProduct p in products)
-			_priceArray.push(p.price);
-		if (_onLogin != null) _onLogin.DoCallback();
-	}
-
-	public virtual void onPurchaseFailed()
-	{
-		_pendingItem = null;
-		if (_onPurchaseFailed != null) _onPurchaseFailed.DoCallback();
-	}
-
-	public virtual void onPurchaseSuccess()
-	{
-		_lastSoldItem = _pendingItem;
-		if (_onPurchaseComplete != null) _onPurchaseComplete.DoCallback();
-		_pendingItem = null;
-	}
-
-	public virtual void ShowItem(MetaExternalPremiumItem m)
-	{
-		//Make sure that we aren't trying to buy something while we're already trying to buy something
-		if (_pendingItem != null) return;
-
-		_pendingItem = m;
-		StoreKitBinding.purchaseProduct(m.idAppStore, 1);
-	}
-
-	public virtual bool IsLastItemPurchased(MetaExternalPremiumItem m) { return _lastSoldItem == m; }
-	public virtual void setonPurchaseCallback(Callback c) { _onPurchaseComplete = c; }
-	public virtual void setonPurchaseCallbackError(Callback c) { _onPurchaseFailed = c; }
 }
