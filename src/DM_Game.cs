@@ -280,7 +280,7 @@ public class DM_Game : Game
 	}
 	
 	
-	private void  onFocusOut(global::UnityEngine.Event event_0)
+	private void  onFocusOut(global::UnityEngine.Event e)
 	{
 		if ((this.paused))
 		{

@@ -8,7 +8,7 @@ public class DM_Main : global::MainGame
 	
 	private global::MovieClip _screens;
 	
-	private global::Prime31GameCenterAPI _ofGc;
+	private global::Prime31GameCenterAPI _gameCenterApi;
 	
 	[global::System.NonSerialized]
 	public static global::Prime31ChartBoostAndroid chartBoostControllerAndroid;
@@ -337,8 +337,8 @@ public class DM_Main : global::MainGame
 		creditScene = null;
 		global::MissionScreen missionScene;
 		missionScene = null;
-		global::MenuTopScreen saveLoadDialog;
-		saveLoadDialog = null;
+		global::MenuTopScreen menuTopScreen;
+		menuTopScreen = null;
 		global::DialogScreen dialogScreen;
 		dialogScreen = null;
 		global::PauseScreen pauseScreen;
@@ -371,9 +371,9 @@ public class DM_Main : global::MainGame
 			{
 				missionScene = ((object)(fs)) as global::MissionScreen;
 			}
-			if (Boo.Lang.Runtime.RuntimeServices.EqualityOperator(saveLoadDialog, null))
+			if (Boo.Lang.Runtime.RuntimeServices.EqualityOperator(menuTopScreen, null))
 			{
-				saveLoadDialog = ((object)(fs)) as global::MenuTopScreen;
+				menuTopScreen = ((object)(fs)) as global::MenuTopScreen;
 			}
 			if (Boo.Lang.Runtime.RuntimeServices.EqualityOperator(dialogScreen, null))
 			{
@@ -496,13 +496,13 @@ public class DM_Main : global::MainGame
 			global::UnityEngine.Application.Quit();
 			global::UnityEngine.Debug.Log(((object)(("Quit!"))));
 		}
-		else if (saveLoadDialog != null)
+		else if (menuTopScreen != null)
 		{
-			if (saveLoadDialog.state != global::FlashScreen.STATE_IDLE)
+			if (menuTopScreen.state != global::FlashScreen.STATE_IDLE)
 			{
 				return;
 			}
-			saveLoadDialog.onClickQuit(null);
+			menuTopScreen.onClickQuit(null);
 		}
 		else if (global::DM_Game.instance.started && !global::DM_Game.instance.completed)
 		{

@@ -67,22 +67,22 @@ public class DisplayObjectRenderer : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// Depth-first walk with no recursion: roo is the top of the pending stack, tempNext links each
-	/// pushed child to the entry below it, and length counts pending entries.
+	/// Depth-first walk with no recursion: stackTop is the top of the pending stack, tempNext links
+	/// each pushed child to the entry below it.
 	/// </summary>
 	public virtual   void  DrawRecur2 (   ) {
 		this.displayObject.transform.concatenedMatrix = DisplayObjectRenderer._startMatrix;
 		
 		int len = 0;
-		int length = 1;
-		DisplayObject roo = displayObject;
-		DisplayObject s = roo;
+		int pendingCount = 1;
+		DisplayObject stackTop = displayObject;
+		DisplayObject s = stackTop;
 		
 		bool hasTextField = false;
 		
 		DisplayObjectRenderer._txtFieldIndex = -1;
 		
-		while( length > 0 ) {
+		while( pendingCount > 0 ) {
 			if( s.visible ){
 				if( s.endTextFieldBatch ){
 					this.DrawTextFieldBatch (  );
@@ -92,7 +92,7 @@ public class DisplayObjectRenderer : MonoBehaviour {
 					hasTextField = true;
 					// Marks the next pending entry, reached once this node's subtree is walked, so
 					// the batch is flushed there.
-					if( roo != null) roo.endTextFieldBatch = true;
+					if( stackTop != null) stackTop.endTextFieldBatch = true;
 				}
 				
 				if( s.hasMouseEvent && s.mouseEnabled)
@@ -143,9 +143,9 @@ public class DisplayObjectRenderer : MonoBehaviour {
 					// Children are pushed from lastChild backwards, so the first child is popped
 					// and drawn first, with the lowest depth.
 					while( len > 0 ) {
-						length++;
-						child.tempNext = roo;
-						roo = child;
+						pendingCount++;
+						child.tempNext = stackTop;
+						stackTop = child;
 						
 						Transform2D childTrans = child.transform;
 						// ------------------------------------------------NESTED FOR LOOP (N.F.L.)--------------------------------------
@@ -177,12 +177,12 @@ public class DisplayObjectRenderer : MonoBehaviour {
 			
 			// pop the displayobject.
 			
-			s = roo;
+			s = stackTop;
 			
-			roo = s.tempNext;
+			stackTop = s.tempNext;
 			s.tempNext = null;
 			
-			length--;
+			pendingCount--;
 		}
 		
 		// Flushes any text fields still queued when the walk ends.
@@ -278,7 +278,7 @@ public class DisplayObjectRenderer : MonoBehaviour {
 		
 		PackedSprite pack = (PackedSprite)s.go.GetComponent( typeof( PackedSprite ) );
 		
-		Color green = color.concatColor;
+		Color tint = color.concatColor;
 		
 		int zIndex = DisplayObjectRenderer._depth;
 		
@@ -287,8 +287,8 @@ public class DisplayObjectRenderer : MonoBehaviour {
 		s.go.transform.position = toSetPos;
 		
 		// SetColor is called only on a change.
-		if( pack.color.r != green.r || pack.color.g != green.g || pack.color.b != green.b || pack.color.a != green.a )
-			pack.SetColor( green );
+		if( pack.color.r != tint.r || pack.color.g != tint.g || pack.color.b != tint.b || pack.color.a != tint.a )
+			pack.SetColor( tint );
 		
 		float textureWidth = s.width;
 		// Height is negated because stage y grows downward while world y grows upward.
@@ -327,19 +327,19 @@ public class DisplayObjectRenderer : MonoBehaviour {
 		if( cacheGo.firstDrawPerCache ){
 			stxt.Text = txt.GetText();
 			
-			int wigg = 0;
-			int exterSize = 0;
+			int widthMargin = 0;
+			int extraSize = 0;
 			int minSize = 10;
 			txt.yOffset = 0;
 			// ADJUST FONT SIZE HERE
 			string font = txt.fontNameUsed;
 			if( font == "annie use your telescope" ){
-				if( VersionInfo.resolutionResizeTexture == 0.5f) exterSize = 2;
+				if( VersionInfo.resolutionResizeTexture == 0.5f) extraSize = 2;
 				else
-					exterSize = 10;
+					extraSize = 10;
 				txt.yOffset = 8;
 			}
-			stxt.maxWidth = txt.width + wigg;
+			stxt.maxWidth = txt.width + widthMargin;
 			int maxHeight = 0;
 			string align = txt.align;
 			
@@ -357,7 +357,7 @@ public class DisplayObjectRenderer : MonoBehaviour {
 			}
 			
 			// get the requested fontsize
-			int requestedFontSize = (int)( txt.size + exterSize );
+			int requestedFontSize = (int)( txt.size + extraSize );
 			int loopWhile = requestedFontSize;
 			
 			bool hasntScaled = true;
@@ -436,7 +436,7 @@ public class DisplayObjectRenderer : MonoBehaviour {
 		
 		LitePackedSprite pack = cacheGo.packedSprite as LitePackedSprite;
 		
-		Color green = color.concatColor;
+		Color tint = color.concatColor;
 		// -1 means keep the current layer.
 		if( s.layerGO != -1 ) cacheGo.go.layer = s.layerGO;
 		
@@ -454,13 +454,13 @@ public class DisplayObjectRenderer : MonoBehaviour {
 		}
 		else{
 			if( cacheGo.firstDrawPerCache ) {
-				pack.SetColor( green );
+				pack.SetColor( tint );
 				cacheGo.firstDrawPerCache = false;
 				s.transform.mustUpdateConcatened = true;
 				
 			}
-			else if( pack.color.r != green.r || pack.color.g != green.g || pack.color.b != green.b || pack.color.a != green.a ){
-				pack.SetColor( green );
+			else if( pack.color.r != tint.r || pack.color.g != tint.g || pack.color.b != tint.b || pack.color.a != tint.a ){
+				pack.SetColor( tint );
 				s.transform.mustUpdateConcatened = true;
 			}
 			

@@ -8,8 +8,8 @@ public class InitGame : MonoBehaviour
 	public virtual   void  Start (   ) {
 		// Loads the FlashManager prefab from Resources and creates an instance of it when this
 		// component starts.
-		GameObject wer = (GameObject)Resources.Load( "FlashManager" );
-		GameObject.Instantiate( wer );
+		GameObject prefab = (GameObject)Resources.Load( "FlashManager" );
+		GameObject.Instantiate( prefab );
 	}
 	
 	public   void  Main (   ) {

@@ -5,8 +5,8 @@ using Prime31;
 [System.Serializable]
 public class Prime31AmazonIAP : IPremiumAPIController
 {
-	private AmazonIAPManager _gameCenterManager;
-	private AmazonIAPEventListener _gameCenterEventListener;
+	private AmazonIAPManager _amazonIAPManager;
+	private AmazonIAPEventListener _amazonIAPEventListener;
 	private MetaExternalPremiumItem _lastSoldItem;
 	private MetaExternalPremiumItem _pendingItem;
 	
@@ -22,8 +22,8 @@ public class Prime31AmazonIAP : IPremiumAPIController
 		
 		GameObject o = new GameObject("AmazonIAPManager");
 		
-		_gameCenterManager = o.AddComponent<AmazonIAPManager>();
-		_gameCenterEventListener = o.AddComponent<AmazonIAPEventListener>();
+		_amazonIAPManager = o.AddComponent<AmazonIAPManager>();
+		_amazonIAPEventListener = o.AddComponent<AmazonIAPEventListener>();
 		
 		AmazonIAPManager.purchaseFailedEvent += onPurchaseFailed;
 		AmazonIAPManager.purchaseSuccessfulEvent += receipt => onPurchaseSuccess();

@@ -17,14 +17,14 @@ public class Prime31ChartBoostAndroid
 		ChartBoostAndroid.init(appID, appSignature);
 	}
 	
-	public virtual void Showinterstitial(Callback interstitialFail, Callback intertitialFinish)
+	public virtual void Showinterstitial(Callback interstitialFail, Callback interstitialFinish)
 	{
 Debug.Log("Show Interstitial");
 		ChartBoostAndroidManager.didFailToLoadInterstitialEvent += onFailInterstitial;
 		ChartBoostAndroidManager.didFinishInterstitialEvent += onFinishInterstitial;
 	
 		_interstitialFail = interstitialFail;
-		_interstitialFinish = intertitialFinish;
+		_interstitialFinish = interstitialFinish;
 		
 		ChartBoostAndroid.showInterstitial(null);
 	}

@@ -14,7 +14,7 @@ public class Prime31ChartBoostIos
 	{
 	}
 	
-	public virtual void Showinterstitial(Callback interstitialFail, Callback intertitialFinish)
+	public virtual void Showinterstitial(Callback interstitialFail, Callback interstitialFinish)
 	{
 Debug.Log("Show Interstitial");
 	}

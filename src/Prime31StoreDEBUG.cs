@@ -10,17 +10,17 @@ public class Prime31StoreDEBUG : IPremiumAPIController
 	
 	private Callback _onPurchaseComplete;
 	private Callback _onPurchaseFailed;
-	private bool _callSucccess = true;
+	private bool _callSuccess = true;
 	public Prime31StoreDEBUG()
 	{
 		_pendingItem = null;
-		_callSucccess = true;
+		_callSuccess = true;
 	}
 	
 	public Prime31StoreDEBUG(bool callSuccess)
 	{
 		_pendingItem = null;
-		_callSucccess = callSuccess;
+		_callSuccess = callSuccess;
 	}
 
 	public virtual void Connect(MovieClip root, Callback success, Callback error)
@@ -55,7 +55,7 @@ Debug.Log("ShowItem");
 		if(_pendingItem != null)return;
 		
 		_pendingItem = m;
-		if(_callSucccess)
+		if(_callSuccess)
 		{
 Debug.Log("onPurchaseSuccess");
 			onPurchaseSuccess();

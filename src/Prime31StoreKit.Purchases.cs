@@ -11,11 +11,11 @@ public partial class Prime31StoreKit
 	{
 		_onLogin = success;
 		_onLoginFailed = error;
-		if (_gameCenterManager == null)
+		if (_storeKitManager == null)
 		{
 			GameObject o = new GameObject("StoreKitManager");
-			_gameCenterManager = o.AddComponent<StoreKitManager>();
-			_gameCenterEventListener = o.AddComponent<StoreKitEventListener>();
+			_storeKitManager = o.AddComponent<StoreKitManager>();
+			_storeKitEventListener = o.AddComponent<StoreKitEventListener>();
 			StoreKitManager.productListReceivedEvent += onProductListReceived;
 			StoreKitManager.purchaseFailedEvent += e => onPurchaseFailed();
 			StoreKitManager.purchaseSuccessfulEvent += id => onPurchaseSuccess();

@@ -4,8 +4,8 @@ using Prime31;
 [System.Serializable]
 public partial class Prime31StoreKit : IPremiumAPIController
 {
-	private StoreKitManager _gameCenterManager;
-	private StoreKitEventListener _gameCenterEventListener;
+	private StoreKitManager _storeKitManager;
+	private StoreKitEventListener _storeKitEventListener;
 	private MetaExternalPremiumItem _lastSoldItem;
 	private MetaExternalPremiumItem _pendingItem;
 	
