@@ -38,7 +38,7 @@ public class DM_Game : Game
 	{
 		this._floorArray = new global::LineArray();
 		this._main = main;
-		this._cursorManager = new global::CursorManager(((global::DisplayObject)(main)).stage);
+		this._cursorManager = new global::CursorManager(main.stage);
 		this._createEnemyBoss1 = false;
 		this._enemyBoss1Counter = 0;
 		global::DM_Game.instance = this;
@@ -46,31 +46,31 @@ public class DM_Game : Game
 	
 	
 	[global::System.NonSerialized]
-	public static global::UnityScript.Lang.Array KEYS_OK = ((global::UnityScript.Lang.Array)(new global::UnityScript.Lang.Array(new int[]{global::Keyboard.ENTER, global::Keyboard.SPACE, 90, 75, 88, 76})));
+	public static global::UnityScript.Lang.Array KEYS_OK = new global::UnityScript.Lang.Array(new int[]{global::Keyboard.ENTER, global::Keyboard.SPACE, 90, 75, 88, 76});
 	
 	[global::System.NonSerialized]
-	public static global::UnityScript.Lang.Array KEYS_CANCEL = ((global::UnityScript.Lang.Array)(new global::UnityScript.Lang.Array(new int[]{global::Keyboard.BACKSPACE})));
+	public static global::UnityScript.Lang.Array KEYS_CANCEL = new global::UnityScript.Lang.Array(new int[]{global::Keyboard.BACKSPACE});
 	
 	[global::System.NonSerialized]
-	public static global::UnityScript.Lang.Array KEYS_JUMP = ((global::UnityScript.Lang.Array)(new global::UnityScript.Lang.Array(new int[]{90, 75})));
+	public static global::UnityScript.Lang.Array KEYS_JUMP = new global::UnityScript.Lang.Array(new int[]{90, 75});
 	
 	[global::System.NonSerialized]
-	public static global::UnityScript.Lang.Array KEYS_SHOOT = ((global::UnityScript.Lang.Array)(new global::UnityScript.Lang.Array(new int[]{88, 76})));
+	public static global::UnityScript.Lang.Array KEYS_SHOOT = new global::UnityScript.Lang.Array(new int[]{88, 76});
 	
 	[global::System.NonSerialized]
-	public static global::UnityScript.Lang.Array KEYS_LEFT = ((global::UnityScript.Lang.Array)(new global::UnityScript.Lang.Array(new int[]{37, 65})));
+	public static global::UnityScript.Lang.Array KEYS_LEFT = new global::UnityScript.Lang.Array(new int[]{37, 65});
 	
 	[global::System.NonSerialized]
-	public static global::UnityScript.Lang.Array KEYS_RIGHT = ((global::UnityScript.Lang.Array)(new global::UnityScript.Lang.Array(new int[]{39, 68})));
+	public static global::UnityScript.Lang.Array KEYS_RIGHT = new global::UnityScript.Lang.Array(new int[]{39, 68});
 	
 	[global::System.NonSerialized]
-	public static global::UnityScript.Lang.Array KEYS_UP = ((global::UnityScript.Lang.Array)(new global::UnityScript.Lang.Array(new int[]{38, 87})));
+	public static global::UnityScript.Lang.Array KEYS_UP = new global::UnityScript.Lang.Array(new int[]{38, 87});
 	
 	[global::System.NonSerialized]
-	public static global::UnityScript.Lang.Array KEYS_DOWN = ((global::UnityScript.Lang.Array)(new global::UnityScript.Lang.Array(new int[]{40, 83})));
+	public static global::UnityScript.Lang.Array KEYS_DOWN = new global::UnityScript.Lang.Array(new int[]{40, 83});
 	
 	[global::System.NonSerialized]
-	public static global::UnityScript.Lang.Array KEYS_PAUSE = ((global::UnityScript.Lang.Array)(new global::UnityScript.Lang.Array(new int[]{80, 79})));
+	public static global::UnityScript.Lang.Array KEYS_PAUSE = new global::UnityScript.Lang.Array(new int[]{80, 79});
 	
 	public override void  Init(global::MetaGame metaGame)
 	{
@@ -82,9 +82,9 @@ public class DM_Game : Game
 	
 	public override void  CreateInGame()
 	{
-		global::UnityEngine.Debug.Log(((object)(("CreateInGame Start"))));
-		this._ingame = ((object)(global::ScreenManager.getinstance().ShowScreen(global::DM_ScreenFactory.ID_INGAME_SCREEN, false, true))) as global::IngameScreen;
-		global::UnityEngine.Debug.Log(((object)(("CreateInGame End"))));
+		global::UnityEngine.Debug.Log("CreateInGame Start");
+		this._ingame = global::ScreenManager.getinstance().ShowScreen(global::DM_ScreenFactory.ID_INGAME_SCREEN, false, true) as global::IngameScreen;
+		global::UnityEngine.Debug.Log("CreateInGame End");
 	}
 	
 	
@@ -98,7 +98,7 @@ public class DM_Game : Game
 	{
 		if (this._tutoScreen == null)
 		{
-			this._tutoScreen = ((object)(global::ScreenManager.getinstance().ShowScreen(global::DM_ScreenFactory.ID_TUTO_SCREEN))) as global::TutoScreen;
+			this._tutoScreen = global::ScreenManager.getinstance().ShowScreen(global::DM_ScreenFactory.ID_TUTO_SCREEN) as global::TutoScreen;
 		}
 	}
 	
@@ -122,15 +122,15 @@ public class DM_Game : Game
 			{
 				this._enemyBoss1Counter = 0;
 				this._createEnemyBoss1 = false;
-				(((object)(this.enemyManager)) as global::DM_EnemyManager).CreateThugs5();
+				(this.enemyManager as global::DM_EnemyManager).CreateThugs5();
 			}
 		}
 		this._cursorManager.Update(this);
-		if ((global::UnityEngine.Input.GetKeyDown(global::UnityEngine.KeyCode.Escape)))
+		if (global::UnityEngine.Input.GetKeyDown(global::UnityEngine.KeyCode.Escape))
 		{
 			global::DM_Main.OnBackAndroid();
 		}
-		if ((this.paused))
+		if (this.paused)
 		{
 			return;
 		}
@@ -145,26 +145,24 @@ public class DM_Game : Game
 		}
 		else
 		{
-			(((object)(this.levelEventManager.GetCurrentLevelEvent())) as global::DM_LevelEvent).PlaceGradient();
+			(this.levelEventManager.GetCurrentLevelEvent() as global::DM_LevelEvent).PlaceGradient();
 		}
 	}
 	
 	
 	public override void  CloseAllScreen()
 	{
-		for (int i = ((global::FactoryObjectManager)(global::ScreenManager.getinstance())).numActive - 1; i >= 0; i--)
+		for (int i = global::ScreenManager.getinstance().numActive - 1; i >= 0; i--)
 		{
-			global::DialogScreen d;
-			d = ((object)(((global::FactoryObjectManager)(global::ScreenManager.getinstance())).activeFactoryObjects[i])) as global::DialogScreen;
-			global::PauseScreen p;
-			p = ((object)(((global::FactoryObjectManager)(global::ScreenManager.getinstance())).activeFactoryObjects[i])) as global::PauseScreen;
+			global::DialogScreen d = global::ScreenManager.getinstance().activeFactoryObjects[i] as global::DialogScreen;
+			global::PauseScreen p = global::ScreenManager.getinstance().activeFactoryObjects[i] as global::PauseScreen;
 			if (d != null)
 			{
 				d.Close(true);
 			}
 			if (p != null)
 			{
-				global::ScreenManager.getinstance().RemoveScreen(((global::FlashScreen)(p)));
+				global::ScreenManager.getinstance().RemoveScreen(p);
 			}
 		}
 	}
@@ -172,13 +170,11 @@ public class DM_Game : Game
 	
 	public override void  AddCash(double n)
 	{
-		float bonus;
-		bonus = ((float)((global::Math.floor(((float)((this.ingame.nbComboPoint * 0.05f) * n))) + n)));
-		float cashModifier;
-		cashModifier = ((float)(global::GameConstants.GetCashModifier(((((object)(this.GetPlayer1())) as global::Hero).metaHero.metaPerso.metaInventory.equippedCargo.id))));
+		float bonus = (float)(global::Math.floor((float)(this.ingame.nbComboPoint * 0.05f * n)) + n);
+		float cashModifier = global::GameConstants.GetCashModifier((this.GetPlayer1() as global::Hero).metaHero.metaPerso.metaInventory.equippedCargo.id);
 		bonus += bonus * cashModifier;
-		bonus = ((float)(global::Math.round(bonus)));
-		this.metaGameProgess.cash = ((int)((this.metaGameProgess.cash + bonus)));
+		bonus = (float)global::Math.round(bonus);
+		this.metaGameProgess.cash = (int)(this.metaGameProgess.cash + bonus);
 		this.HideTuto();
 	}
 	
@@ -214,7 +210,7 @@ public class DM_Game : Game
 	{
 		get
 		{
-			return ((int)(this.metaGameProgess.metaStory.numComboRank));
+			return this.metaGameProgess.metaStory.numComboRank;
 		}
 	}
 	
@@ -223,7 +219,7 @@ public class DM_Game : Game
 	{
 		get
 		{
-			return ((int)(this.metaGameProgess.metaStory.numHeadShotRank));
+			return this.metaGameProgess.metaStory.numHeadShotRank;
 		}
 	}
 	
@@ -255,7 +251,7 @@ public class DM_Game : Game
 		base.LevelLoaded(c);
 		this._started = false;
 		this._completed = false;
-		if (Boo.Lang.Runtime.RuntimeServices.EqualityOperator(this._floorLine, null))
+		if (this._floorLine == null)
 		{
 			this._floorLine = global::PhysicManager.getinstance().CreateLine(-2000, 2000, this.GetPlayer1().py, this.GetPlayer1().py, false, false);
 			this._floorArray.push(this._floorLine);
@@ -282,7 +278,7 @@ public class DM_Game : Game
 	
 	private void  onFocusOut(global::UnityEngine.Event e)
 	{
-		if ((this.paused))
+		if (this.paused)
 		{
 		}
 	}
@@ -290,17 +286,16 @@ public class DM_Game : Game
 	
 	public override void  RefreshQuality()
 	{
-		if (!(this.levelEditorMode))
+		if (!this.levelEditorMode)
 		{
-			global::UnityScript.Lang.Array a;
-			a = ((global::UnityScript.Lang.Array)(new global::UnityScript.Lang.Array(this.levelManager.GetAllLayers())));
+			global::UnityScript.Lang.Array a = new global::UnityScript.Lang.Array(this.levelManager.GetAllLayers());
 		}
 	}
 	
 	
 	public override void  Add2ndFloor()
 	{
-		if (!Boo.Lang.Runtime.RuntimeServices.EqualityOperator(this._floorLine2, null))
+		if (this._floorLine2 != null)
 		{
 			return;
 		}
@@ -314,7 +309,7 @@ public class DM_Game : Game
 	
 	public override void  remove2ndFloor()
 	{
-		if (Boo.Lang.Runtime.RuntimeServices.EqualityOperator(this._floorLine2, null))
+		if (this._floorLine2 == null)
 		{
 			return;
 		}
@@ -336,7 +331,7 @@ public class DM_Game : Game
 	
 	public override void  RemoveRicochetFloor()
 	{
-		if (Boo.Lang.Runtime.RuntimeServices.EqualityOperator(this._ricochetLine, null))
+		if (this._ricochetLine == null)
 		{
 			return;
 		}
@@ -359,7 +354,7 @@ public class DM_Game : Game
 	
 	public override bool  AllEnemyDead()
 	{
-		return ((this.enemyActive <= 0)?true:false);
+		return this.enemyActive <= 0;
 	}
 	
 	
@@ -381,7 +376,7 @@ public class DM_Game : Game
 			return;
 		}
 		this._completed = true;
-		(((object)(this.enemyManager)) as global::DM_EnemyManager).KillAll();
+		(this.enemyManager as global::DM_EnemyManager).KillAll();
 		global::ScreenManager.getinstance().ShowScreen(global::DM_ScreenFactory.ID_MISSIONFAILED_SCREEN);
 	}
 	
@@ -393,7 +388,7 @@ public class DM_Game : Game
 			return;
 		}
 		this._completed = true;
-		(((object)(this.enemyManager)) as global::DM_EnemyManager).KillAll();
+		(this.enemyManager as global::DM_EnemyManager).KillAll();
 		global::ScreenManager.getinstance().ShowScreen(global::DM_ScreenFactory.ID_MENUBOTTOM_SCREEN);
 		this.HideTuto();
 	}
@@ -401,7 +396,7 @@ public class DM_Game : Game
 	
 	public override void  ShowDialog(global::MetaDialog metaDialog, global::Callback callback)
 	{
-		this._dialogScreen = ((object)(global::ScreenManager.getinstance().ShowScreen(global::DM_ScreenFactory.ID_DIALOG_SCREEN))) as global::DialogScreen;
+		this._dialogScreen = global::ScreenManager.getinstance().ShowScreen(global::DM_ScreenFactory.ID_DIALOG_SCREEN) as global::DialogScreen;
 		this._dialogScreen.SetDialog(metaDialog, callback);
 	}
 	
@@ -410,7 +405,7 @@ public class DM_Game : Game
 	{
 		get
 		{
-			return ((int)((((object)(this.enemyManager)) as global::DM_EnemyManager).numEnemies));
+			return (this.enemyManager as global::DM_EnemyManager).numEnemies;
 		}
 	}
 	
@@ -419,8 +414,7 @@ public class DM_Game : Game
 	{
 		get
 		{
-			int returnValue;
-			returnValue = 0;
+			int returnValue = 0;
 			returnValue += this.ammoManager.GetNbActiveById(global::DM_AmmoFactory.ID_MISSILE_AMMO);
 			returnValue += this.ammoManager.GetNbActiveById(global::DM_AmmoFactory.ID_COCKTAIL_AMMO);
 			return returnValue;
@@ -432,11 +426,10 @@ public class DM_Game : Game
 	{
 		get
 		{
-			bool returnValue = default(bool);
-			returnValue = !Boo.Lang.Runtime.RuntimeServices.EqualityOperator(this._dialogScreen, null);
-			if ((returnValue))
+			bool returnValue = this._dialogScreen != null;
+			if (returnValue)
 			{
-				returnValue = !Boo.Lang.Runtime.RuntimeServices.EqualityOperator(this._dialogScreen.metaInfo, null);
+				returnValue = this._dialogScreen.metaInfo != null;
 			}
 			return returnValue;
 		}
@@ -447,7 +440,7 @@ public class DM_Game : Game
 	{
 		get
 		{
-			return ((global::MetaGameProgress)(global::DM_GameProgress.getgameProgess().metaProgress));
+			return global::DM_GameProgress.getgameProgess().metaProgress;
 		}
 	}
 	
@@ -456,7 +449,7 @@ public class DM_Game : Game
 	{
 		get
 		{
-			return ((global::DM_Main)(this._main));
+			return this._main;
 		}
 	}
 	
@@ -465,7 +458,7 @@ public class DM_Game : Game
 	{
 		get
 		{
-			return ((bool)(this._started));
+			return this._started;
 		}
 	}
 	
@@ -474,7 +467,7 @@ public class DM_Game : Game
 	{
 		get
 		{
-			return ((bool)(this._completed));
+			return this._completed;
 		}
 	}
 	
@@ -483,7 +476,7 @@ public class DM_Game : Game
 	{
 		get
 		{
-			return ((global::IngameScreen)(this._ingame));
+			return this._ingame;
 		}
 	}
 	
@@ -492,7 +485,7 @@ public class DM_Game : Game
 	{
 		get
 		{
-			return ((global::Line)(this._floorLine));
+			return this._floorLine;
 		}
 	}
 	
@@ -501,7 +494,7 @@ public class DM_Game : Game
 	{
 		get
 		{
-			return ((global::LineArray)(this._floorArray));
+			return this._floorArray;
 		}
 	}
 	
@@ -510,7 +503,7 @@ public class DM_Game : Game
 	{
 		get
 		{
-			return ((global::Line)(this._floorLine2));
+			return this._floorLine2;
 		}
 		set
 		{
@@ -523,7 +516,7 @@ public class DM_Game : Game
 	{
 		get
 		{
-			return ((object)(this.metaLevel)) as global::DM_MetaLevel;
+			return this.metaLevel as global::DM_MetaLevel;
 		}
 	}
 }

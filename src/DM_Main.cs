@@ -29,30 +29,28 @@ public class DM_Main : global::MainGame
 	{
 		this._screens = new global::MovieClip();
 		global::DM_Main._instance = this;
-		this.addChild(((global::DisplayObject)(this._screens)));
+		this.addChild(this._screens);
 	}
 	
 	
 	protected override void  CreateManagers()
 	{
 		this._game = new global::DM_Game(this);
-		global::TextFactory.CreateInstance(((global::TextFactory)(new global::DM_TextFactory())));
-		this._animMgr = new global::AnimationManager(((global::AnimationFactory)(new global::DM_AnimationFactory())));
-		this._jukeBox = new global::Jukebox(((global::SfxFactory)(new global::DM_SfxFactory())));
-		this._screenMgr = new global::ScreenManager(this, ((global::DisplayObjectContainer)(this._screens)), ((global::ScreenFactory)(new global::DM_ScreenFactory())), this._game);
+		global::TextFactory.CreateInstance(new global::DM_TextFactory());
+		this._animMgr = new global::AnimationManager(new global::DM_AnimationFactory());
+		this._jukeBox = new global::Jukebox(new global::DM_SfxFactory());
+		this._screenMgr = new global::ScreenManager(this, this._screens, new global::DM_ScreenFactory(), this._game);
 		this._physicMgr = new global::PhysicManager(this._game, new global::PhysicFactory());
-		new global::FileManager(this, ((global::GameProgressFactory)(new global::DM_GameProgressFactory())), 1, "Game");
-		this._gameManagers = new global::GameManagers(((global::AmmoManager)(new global::DM_AmmoManager(this._game, new global::DM_AmmoFactory()))), ((global::BehaviorManager)(new global::DM_BehaviorManager(this._game, new global::DM_BehaviorFactory()))), ((global::GameEffectManager)(new global::DM_GameEffectManager(this._game, new global::DM_GameEffectFactory()))), ((global::EnemyManager)(new global::DM_EnemyManager(this._game, new global::DM_EnemyFactory()))), new global::LevelEventManager(this._game, ((global::LevelEventFactory)(new global::DM_LevelEventFactory()))), ((global::HeroManager)(new global::DM_HeroManager(this._game, new global::DM_HeroFactory()))), ((global::ItemManager)(new global::DM_ItemManager(this._game, new global::DM_ItemFactory()))), ((global::MetaManager)(new global::DM_MetaManager(this._game, new global::DM_MetaFactory()))), new global::SpeedManager(), ((global::WeaponManager)(new global::SK_WeaponManager(this._game, new global::SK_WeaponFactory()))), new global::TeamFactory());
-		int width;
-		width = 1024 + ((int)(((global::ResolutionManager.GetXOffsetRight() * 2))));
-		int height = default(int);
-		height = 768 + ((int)(((global::ResolutionManager.GetYOffsetDown() * 2))));
-		global::UnityEngine.Debug.Log(((object)(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(width, "/"), height))));
+		new global::FileManager(this, new global::DM_GameProgressFactory(), 1, "Game");
+		this._gameManagers = new global::GameManagers(new global::DM_AmmoManager(this._game, new global::DM_AmmoFactory()), new global::DM_BehaviorManager(this._game, new global::DM_BehaviorFactory()), new global::DM_GameEffectManager(this._game, new global::DM_GameEffectFactory()), new global::DM_EnemyManager(this._game, new global::DM_EnemyFactory()), new global::LevelEventManager(this._game, new global::DM_LevelEventFactory()), new global::DM_HeroManager(this._game, new global::DM_HeroFactory()), new global::DM_ItemManager(this._game, new global::DM_ItemFactory()), new global::DM_MetaManager(this._game, new global::DM_MetaFactory()), new global::SpeedManager(), new global::SK_WeaponManager(this._game, new global::SK_WeaponFactory()), new global::TeamFactory());
+		int width = 1024 + global::ResolutionManager.GetXOffsetRight() * 2;
+		int height = 768 + global::ResolutionManager.GetYOffsetDown() * 2;
+		global::UnityEngine.Debug.Log(width + "/" + height);
 		this._metaGame = global::MetaManager.getinstance().CreateMetaGame(width, height);
 		this._metaGame.debug = false;
 		this._metaGame.gameManagers = this._gameManagers;
 		this._game.Init(this._metaGame);
-		this.addChildAt(((global::DisplayObject)(this._game)), 0);
+		this.addChildAt(this._game, 0);
 		global::DM_Debug.Init(this._game);
 		this._game.camera.SetEase(0.05f, 0.05f, 0.085f);
 	}
@@ -65,35 +63,32 @@ public class DM_Main : global::MainGame
 		global::MetaDialogEnum.Init();
 		global::FileManager.getinstance().SelectGameProgress(global::FileManager.getinstance().GetGameProgress(0));
 		this.AfterIntro();
-		string deviceId;
-		deviceId = "devidID";
-		global::IPremiumAPIController premiumApi;
-		premiumApi = null;
-		global::UnityEngine.GameObject go;
-		go = null;
+		string deviceId = "devidID";
+		global::IPremiumAPIController premiumApi = null;
+		global::UnityEngine.GameObject go = null;
 		if (global::DM_VersionInfo.marketTarget == global::DM_VersionInfo.MARKET_AMAZON)
 		{
 			premiumApi = new global::Prime31AmazonIAP();
 			global::ExternalAPIManager.SetPremiumAPI(premiumApi);
-			(((object)(premiumApi)) as global::Prime31AmazonIAP).setonPurchaseCallbackError(new global::Callback((global::Boo.Lang.ICallable)(object)new global::CompilerGenerated.VoidCallable(this.FailTransaction), this, null));
-			(((object)(premiumApi)) as global::Prime31AmazonIAP).setonPurchaseCallback(new global::Callback((global::Boo.Lang.ICallable)(object)new global::CompilerGenerated.VoidCallable(this.onItemPurchasedSuccess), this, null));
+			(premiumApi as global::Prime31AmazonIAP).setonPurchaseCallbackError(new global::Callback(new global::CompilerGenerated.VoidCallable(this.FailTransaction), this, null));
+			(premiumApi as global::Prime31AmazonIAP).setonPurchaseCallback(new global::Callback(new global::CompilerGenerated.VoidCallable(this.onItemPurchasedSuccess), this, null));
 			premiumApi.Connect(this, null, null);
 			global::DM_Main.chartBoostControllerAndroid = new global::Prime31ChartBoostAndroid("AMAZON_CHARTBOOST_APP_ID", "AMAZON_CHARTBOOST_APP_SIGNATURE");
 			global::FlurryAndroid.onStartSession("AMAZON_FLURRY_API_KEY", false, false);
 			global::DM_Main.diffAdsNetwork = new global::RenroLixNetworkSelect("amazon", "com.evretor.deliveryman", deviceId);
-			go = ((object)(global::UnityEngine.Resources.Load("DGPluginAmazon"))) as global::UnityEngine.GameObject;
+			go = global::UnityEngine.Resources.Load("DGPluginAmazon") as global::UnityEngine.GameObject;
 		}
 		else if (global::DM_VersionInfo.marketTarget == global::DM_VersionInfo.MARKET_GOOGLE_PLAY)
 		{
 			premiumApi = new global::Prime31GooglePlayInApp("GOOGLE_PLAY_PUBLIC_KEY");
 			global::ExternalAPIManager.SetPremiumAPI(premiumApi);
-			(((object)(premiumApi)) as global::Prime31GooglePlayInApp).setonPurchaseCallbackError(new global::Callback((global::Boo.Lang.ICallable)(object)new global::CompilerGenerated.VoidCallable(this.FailTransaction), this, null));
-			(((object)(premiumApi)) as global::Prime31GooglePlayInApp).setonPurchaseCallback(new global::Callback((global::Boo.Lang.ICallable)(object)new global::CompilerGenerated.VoidCallable(this.onItemPurchasedSuccess), this, null));
+			(premiumApi as global::Prime31GooglePlayInApp).setonPurchaseCallbackError(new global::Callback(new global::CompilerGenerated.VoidCallable(this.FailTransaction), this, null));
+			(premiumApi as global::Prime31GooglePlayInApp).setonPurchaseCallback(new global::Callback(new global::CompilerGenerated.VoidCallable(this.onItemPurchasedSuccess), this, null));
 			premiumApi.Connect(this, null, null);
 			global::DM_Main.chartBoostControllerAndroid = new global::Prime31ChartBoostAndroid("GOOGLE_PLAY_CHARTBOOST_APP_ID", "GOOGLE_PLAY_CHARTBOOST_APP_SIGNATURE");
 			global::FlurryAndroid.onStartSession("FLURRY_API_KEY", false, false);
 			global::DM_Main.diffAdsNetwork = new global::RenroLixNetworkSelect("googleplay", "com.evretor.deliveryman", deviceId);
-			go = ((object)(global::UnityEngine.Resources.Load("DGPlugin"))) as global::UnityEngine.GameObject;
+			go = global::UnityEngine.Resources.Load("DGPlugin") as global::UnityEngine.GameObject;
 		}
 		else
 		{
@@ -104,20 +99,19 @@ public class DM_Main : global::MainGame
 			global::HeyzapLib.load(false);
 			global::HeyzapLib.enableAds();
 		}
-		if ((bool)(go))
+		if (go)
 		{
-			global::DM_Main.dgPluginObj = ((object)(global::UnityEngine.Object.Instantiate(((global::UnityEngine.Object)(go))))) as global::UnityEngine.GameObject;
-			global::DM_Main.dgPlugin = ((global::DGPlugin)(((global::UnityEngine.GameObject)(global::DM_Main.dgPluginObj)).GetComponent(typeof(global::DGPlugin))));
+			global::DM_Main.dgPluginObj = global::UnityEngine.Object.Instantiate(go) as global::UnityEngine.GameObject;
+			global::DM_Main.dgPlugin = (global::DGPlugin)global::DM_Main.dgPluginObj.GetComponent(typeof(global::DGPlugin));
 			global::DM_Main.dgPlugin.OnEntitlementsLoaded += new global::DGPluginEntitlementEvent(this.OnLoadEntitlements);
 			global::DM_Main.dgPlugin.LoadEntitlements();
 		}
 		if (global::UnityEngine.Application.platform == global::UnityEngine.RuntimePlatform.WindowsEditor || global::UnityEngine.Application.platform == global::UnityEngine.RuntimePlatform.OSXEditor)
 		{
-			global::Prime31StoreDEBUG premiumApiDEBUG;
-			premiumApiDEBUG = new global::Prime31StoreDEBUG();
+			global::Prime31StoreDEBUG premiumApiDEBUG = new global::Prime31StoreDEBUG();
 			global::ExternalAPIManager.SetPremiumAPI(premiumApiDEBUG);
-			premiumApiDEBUG.setonPurchaseCallbackError(new global::Callback((global::Boo.Lang.ICallable)(object)new global::CompilerGenerated.VoidCallable(this.FailTransaction), this, null));
-			premiumApiDEBUG.setonPurchaseCallback(new global::Callback((global::Boo.Lang.ICallable)(object)new global::CompilerGenerated.VoidCallable(this.onItemPurchasedSuccess), this, null));
+			premiumApiDEBUG.setonPurchaseCallbackError(new global::Callback(new global::CompilerGenerated.VoidCallable(this.FailTransaction), this, null));
+			premiumApiDEBUG.setonPurchaseCallback(new global::Callback(new global::CompilerGenerated.VoidCallable(this.onItemPurchasedSuccess), this, null));
 			premiumApiDEBUG.Connect(this, null, null);
 		}
 		global::DM_Main.Record("Num Sessions");
@@ -154,8 +148,7 @@ public class DM_Main : global::MainGame
 		}
 		else if (global::DM_VersionInfo.marketTarget == global::DM_VersionInfo.MARKET_GOOGLE_PLAY)
 		{
-			int adNetwork;
-			adNetwork = global::DM_Main.diffAdsNetwork.adNetwork;
+			int adNetwork = global::DM_Main.diffAdsNetwork.adNetwork;
 			if (adNetwork == global::RenroLixNetworkSelect.ALL)
 			{
 				if (global::DM_Main.diffAdsNetwork.lastNetworkShown == global::RenroLixNetworkSelect.HEYZAP)
@@ -229,13 +222,12 @@ public class DM_Main : global::MainGame
 	
 	public override void  AfterIntro()
 	{
-		global::UnityEngine.Debug.Log(((object)(("AfterIntro Init"))));
-		(((object)(this._game)) as global::DM_Game).CreateInGame();
-		global::TitleScreen titleScreen;
-		titleScreen = ((object)(global::ScreenManager.getinstance().ShowScreen(global::DM_ScreenFactory.ID_TITLE_SCREEN, true, false))) as global::TitleScreen;
+		global::UnityEngine.Debug.Log("AfterIntro Init");
+		(this._game as global::DM_Game).CreateInGame();
+		global::TitleScreen titleScreen = global::ScreenManager.getinstance().ShowScreen(global::DM_ScreenFactory.ID_TITLE_SCREEN, true, false) as global::TitleScreen;
 		titleScreen.Idle();
 		this.LaunchGame(global::AllMetaLevels.LevelScreen);
-		global::UnityEngine.Debug.Log(((object)(("AfterIntro End"))));
+		global::UnityEngine.Debug.Log("AfterIntro End");
 	}
 	
 	
@@ -251,25 +243,23 @@ public class DM_Main : global::MainGame
 		if (!this._game.isInit)
 		{
 			this.ClearAllCaches();
-			this._game.LoadLevel(metaLevel, new global::Callback((global::Boo.Lang.ICallable)(object)new global::CompilerGenerated.BoolCallable(this.LevelLoaded), this, new global::UnityScript.Lang.Array((new bool[]{!(metaLevel.levelEventId == 1)}))), null);
+			this._game.LoadLevel(metaLevel, new global::Callback(new global::CompilerGenerated.BoolCallable(this.LevelLoaded), this, new global::UnityScript.Lang.Array(new bool[]{metaLevel.levelEventId != 1})), null);
 		}
 		else
 		{
-			(((object)(this._game)) as global::DM_Game).DestroyAndCall(new global::Callback((global::Boo.Lang.ICallable)(object)new global::CompilerGenerated.MetaLevelCallable(this.LaunchGame), this, new global::UnityScript.Lang.Array((new global::MetaLevel[]{metaLevel}))));
+			(this._game as global::DM_Game).DestroyAndCall(new global::Callback(new global::CompilerGenerated.MetaLevelCallable(this.LaunchGame), this, new global::UnityScript.Lang.Array(new global::MetaLevel[]{metaLevel})));
 		}
 	}
 	
 	
 	public override void  LevelLoaded(bool createHero)
 	{
-		global::MetaMKActor metaHero;
-		metaHero = (((object)(this._game.heroManager)) as global::DM_HeroManager).CreateMetaHero(global::DM_GameProgress.getgameProgess().metaProgress.metaHero, 0, 0);
-		global::Actor hero;
-		hero = this._game.AddPlayerFromMeta(metaHero, true);
-		this.addChildAt(((global::DisplayObject)(this._game)), 0);
-		if (!(createHero))
+		global::MetaMKActor metaHero = (this._game.heroManager as global::DM_HeroManager).CreateMetaHero(global::DM_GameProgress.getgameProgess().metaProgress.metaHero, 0, 0);
+		global::Actor hero = this._game.AddPlayerFromMeta(metaHero, true);
+		this.addChildAt(this._game, 0);
+		if (!createHero)
 		{
-			((global::DisplayObject)(hero.animationContainer)).visible = false;
+			hero.animationContainer.visible = false;
 		}
 	}
 	
@@ -288,16 +278,14 @@ public class DM_Main : global::MainGame
 	
 	public static void ShowMsgBox(int msgId, global::Callback yesCallback, global::Callback noCallback, int size, int typeMsg)
 	{
-		global::QuestionBoxScreen popup;
-		popup = ((object)(global::ScreenManager.getinstance().ShowScreen(global::DM_ScreenFactory.ID_MSGBOX_SCREEN, false, true))) as global::QuestionBoxScreen;
+		global::QuestionBoxScreen popup = global::ScreenManager.getinstance().ShowScreen(global::DM_ScreenFactory.ID_MSGBOX_SCREEN, false, true) as global::QuestionBoxScreen;
 		popup.InitMsgBox(msgId, yesCallback, noCallback, size, typeMsg);
 	}
 	
 	
 	public static void ShowMsgBoxFromString(string msgText, global::Callback yesCallback, global::Callback noCallback)
 	{
-		global::QuestionBoxScreen popup;
-		popup = ((object)(global::ScreenManager.getinstance().ShowScreen(global::DM_ScreenFactory.ID_MSGBOX_SCREEN))) as global::QuestionBoxScreen;
+		global::QuestionBoxScreen popup = global::ScreenManager.getinstance().ShowScreen(global::DM_ScreenFactory.ID_MSGBOX_SCREEN) as global::QuestionBoxScreen;
 		popup.InitMsgBoxWithString(msgText, yesCallback, noCallback);
 	}
 	
@@ -325,7 +313,7 @@ public class DM_Main : global::MainGame
 	
 	public static global::DM_Main getinstance()
 	{
-		return ((global::DM_Main)(global::DM_Main._instance));
+		return global::DM_Main._instance;
 	}
 	
 	
@@ -358,50 +346,50 @@ public class DM_Main : global::MainGame
 		global::FlashScreen fs;
 		for (int i = 0; i < global::ScreenManager.getinstance().numActive; i++)
 		{
-			fs = ((object)(global::ScreenManager.getinstance().activeFactoryObjects[i])) as global::FlashScreen;
-			if (Boo.Lang.Runtime.RuntimeServices.EqualityOperator(titleScene, null))
+			fs = global::ScreenManager.getinstance().activeFactoryObjects[i] as global::FlashScreen;
+			if (titleScene == null)
 			{
-				titleScene = ((object)(fs)) as global::TitleScreen;
+				titleScene = fs as global::TitleScreen;
 			}
-			if (Boo.Lang.Runtime.RuntimeServices.EqualityOperator(creditScene, null))
+			if (creditScene == null)
 			{
-				creditScene = ((object)(fs)) as global::CreditScreen;
+				creditScene = fs as global::CreditScreen;
 			}
-			if (Boo.Lang.Runtime.RuntimeServices.EqualityOperator(missionScene, null))
+			if (missionScene == null)
 			{
-				missionScene = ((object)(fs)) as global::MissionScreen;
+				missionScene = fs as global::MissionScreen;
 			}
-			if (Boo.Lang.Runtime.RuntimeServices.EqualityOperator(menuTopScreen, null))
+			if (menuTopScreen == null)
 			{
-				menuTopScreen = ((object)(fs)) as global::MenuTopScreen;
+				menuTopScreen = fs as global::MenuTopScreen;
 			}
-			if (Boo.Lang.Runtime.RuntimeServices.EqualityOperator(dialogScreen, null))
+			if (dialogScreen == null)
 			{
-				dialogScreen = ((object)(fs)) as global::DialogScreen;
+				dialogScreen = fs as global::DialogScreen;
 			}
-			if (Boo.Lang.Runtime.RuntimeServices.EqualityOperator(msgBoxScreen, null))
+			if (msgBoxScreen == null)
 			{
-				msgBoxScreen = ((object)(fs)) as global::QuestionBoxScreen;
+				msgBoxScreen = fs as global::QuestionBoxScreen;
 			}
-			if (Boo.Lang.Runtime.RuntimeServices.EqualityOperator(abortPopScreen, null))
+			if (abortPopScreen == null)
 			{
-				abortPopScreen = ((object)(fs)) as global::AbortPopScreen;
+				abortPopScreen = fs as global::AbortPopScreen;
 			}
-			if (Boo.Lang.Runtime.RuntimeServices.EqualityOperator(achievementScreen, null))
+			if (achievementScreen == null)
 			{
-				achievementScreen = ((object)(fs)) as global::AchievementScreen;
+				achievementScreen = fs as global::AchievementScreen;
 			}
-			if (Boo.Lang.Runtime.RuntimeServices.EqualityOperator(missionFailedScene, null))
+			if (missionFailedScene == null)
 			{
-				missionFailedScene = ((object)(fs)) as global::MissionFailedScreen;
+				missionFailedScene = fs as global::MissionFailedScreen;
 			}
-			if (Boo.Lang.Runtime.RuntimeServices.EqualityOperator(missionCompletedScene, null))
+			if (missionCompletedScene == null)
 			{
-				missionCompletedScene = ((object)(fs)) as global::MissionCompletedScreen;
+				missionCompletedScene = fs as global::MissionCompletedScreen;
 			}
-			if (Boo.Lang.Runtime.RuntimeServices.EqualityOperator(deliveryPointScreen, null))
+			if (deliveryPointScreen == null)
 			{
-				deliveryPointScreen = ((object)(fs)) as global::DeliveryPointScreen;
+				deliveryPointScreen = fs as global::DeliveryPointScreen;
 			}
 		}
 		if (deliveryPointScreen != null)
@@ -494,7 +482,7 @@ public class DM_Main : global::MainGame
 				return;
 			}
 			global::UnityEngine.Application.Quit();
-			global::UnityEngine.Debug.Log(((object)(("Quit!"))));
+			global::UnityEngine.Debug.Log("Quit!");
 		}
 		else if (menuTopScreen != null)
 		{

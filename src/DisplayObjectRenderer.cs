@@ -6,7 +6,6 @@ using System.Collections;
 #pragma warning disable 0219
 #pragma warning disable 0162
 using System;
-using Boo.Lang.Runtime;
 using UnityScript.Lang;
 
 public class DisplayObjectRenderer : MonoBehaviour {

@@ -4,7 +4,6 @@ using UnityEngine;
 #pragma warning disable 0162
 
 using System;
-using Boo.Lang.Runtime;
 using UnityScript.Lang;
 
 // URL: returns what should be banner network (heyzap/chartboost)

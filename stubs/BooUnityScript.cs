@@ -1,50 +1,14 @@
-// Stand-in for the Boo and UnityScript runtime libraries (Boo.Lang, Boo.Lang.Runtime,
-// UnityScript.Lang) that the converted scripts call: only the members they use.
+// Stand-in for the Boo and UnityScript runtime libraries (Boo.Lang, UnityScript.Lang) that the
+// converted scripts call: only the members they use.
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Globalization;
 
 namespace Boo.Lang
 {
 	public interface ICallable
 	{
 		object Call(object[] args);
-	}
-}
-
-namespace Boo.Lang.Runtime
-{
-	public static class RuntimeServices
-	{
-		// String concatenation when either side is a string, numeric addition otherwise.
-		public static object op_Addition(object a, object b)
-		{
-			if (a is string || b is string)
-				return Convert.ToString(a, CultureInfo.InvariantCulture) + Convert.ToString(b, CultureInfo.InvariantCulture);
-			if (a is int && b is int)
-				return (int)a + (int)b;
-			return Convert.ToDouble(a, CultureInfo.InvariantCulture) + Convert.ToDouble(b, CultureInfo.InvariantCulture);
-		}
-
-		public static bool EqualityOperator(object a, object b)
-		{
-			if (a == null && b == null)
-				return true;
-			if (a == null || b == null)
-				return false;
-			if (IsNumber(a) && IsNumber(b))
-				return Convert.ToDouble(a, CultureInfo.InvariantCulture) == Convert.ToDouble(b, CultureInfo.InvariantCulture);
-			return a.Equals(b);
-		}
-
-		private static bool IsNumber(object o)
-		{
-			if (o is Enum)
-				return false;
-			TypeCode code = Type.GetTypeCode(o.GetType());
-			return code >= TypeCode.SByte && code <= TypeCode.Decimal;
-		}
 	}
 }
 
