@@ -407,7 +407,7 @@ public class DisplayObjectRenderer : MonoBehaviour {
 			float thisRot = (float) ( ( txt.transform.concatenedRot / -540 ) *  Math.PI );
 			
 			Quaternion rot = cacheGo.transform.localRotation;
-			rot.z = (float)( thisRot );
+			rot.z = thisRot;
 			cacheGo.transform.localRotation = rot;
 			
 			float thisScaleX = txt.transform.scaleXFromMatrix;
